@@ -120,7 +120,7 @@ namespace CALRITRA.Compagnons.Partagees
 			// 
 			// lblAvertissement3
 			// 
-			this.lblAvertissement3.LinkArea = new System.Windows.Forms.LinkArea(114, 26);
+			this.lblAvertissement3.LinkArea = new System.Windows.Forms.LinkArea(115, 26);
 			this.lblAvertissement3.Location = new System.Drawing.Point(3, 172);
 			this.lblAvertissement3.Name = "lblAvertissement3";
 			this.lblAvertissement3.Size = new System.Drawing.Size(312, 44);
