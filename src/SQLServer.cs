@@ -21,15 +21,15 @@ namespace CALRITRA.Compagnons.Partagees
 			get
 			{
 				// Recherche de la liste des serveurs SQL.
-				int gestionnaireEnvironnement = 0;
-				int gestionnaireServeur = 0;
+				IntPtr gestionnaireEnvironnement = IntPtr.Zero;
+				IntPtr gestionnaireServeur = IntPtr.Zero;
 				string chaineConnection = "DRIVER=SQL Server";
 				StringBuilder serveurs = new StringBuilder(0);
 				short tailleRequiseServeur = 0;
 				try
 				{
 					if (SQLServer.SQLAllocHandle(SQLServer.SQL_HANDLE_ENV,
-						SQLServer.SQL_NULL_HENV, out gestionnaireEnvironnement) !=
+						IntPtr.Zero, out gestionnaireEnvironnement) !=
 						SQLServer.SQL_SUCCESS)
 					{
 						throw new Exception("Impossible d'allouer le " +
@@ -102,8 +102,8 @@ namespace CALRITRA.Compagnons.Partagees
 		{
 			// Recherche de la liste des bases du serveur SQL passé en
 			// paramètre.
-			int gestionnaireEnvironnement = 0;
-			int gestionnaireServeur = 0;
+			IntPtr gestionnaireEnvironnement = IntPtr.Zero;
+			IntPtr gestionnaireServeur = IntPtr.Zero;
 			string chaineConnection = "DRIVER=SQL Server;" +
 				"SERVER=" + serveur + ";" + "UID=" + utilisateur + ";" +
 				"PWD=" + motPasse + ";";
@@ -112,7 +112,7 @@ namespace CALRITRA.Compagnons.Partagees
 			try
 			{
 				if (SQLServer.SQLAllocHandle(SQLServer.SQL_HANDLE_ENV,
-					SQLServer.SQL_NULL_HENV, out gestionnaireEnvironnement) !=
+					IntPtr.Zero, out gestionnaireEnvironnement) !=
 					SQLServer.SQL_SUCCESS)
 				{
 					throw new Exception("Impossible d'allouer le " +
@@ -180,22 +180,22 @@ namespace CALRITRA.Compagnons.Partagees
 
 		[DllImport("odbc32.dll")]
 		private static extern short SQLAllocHandle(short HandleType,
-			int InputHandle, out int OutputHandlePtr);
+			IntPtr InputHandle, out IntPtr OutputHandlePtr);
 		[DllImport("odbc32.dll")]
-		private static extern short SQLSetEnvAttr(int EnvironmentHandle,
+		private static extern short SQLSetEnvAttr(IntPtr EnvironmentHandle,
 			int Attribute, int ValuePtr, int StringLength);
 		[DllImport("odbc32.dll")]
-		private static extern short SQLSetConnectAttr(int ConnectionHandle,
+		private static extern short SQLSetConnectAttr(IntPtr ConnectionHandle,
 			int Attribute, int ValuePtr, int StringLength);
 		[DllImport("odbc32.dll")]
-		private static extern short SQLBrowseConnect(int ConnectionHandle,
+		private static extern short SQLBrowseConnect(IntPtr ConnectionHandle,
 			string InConnectionString, short StringLength1,
 			StringBuilder OutConnectionString,
 			short BufferLength, out short StringLength2Ptr);
 		[DllImport("odbc32.dll")]
-		private static extern short SQLDisconnect(int ConnectionHandle);
+		private static extern short SQLDisconnect(IntPtr ConnectionHandle);
 		[DllImport("odbc32.dll")]
-		private static extern short SQLFreeHandle(short HandleType, int Handle);
+		private static extern short SQLFreeHandle(short HandleType, IntPtr Handle);
 
 		#endregion
 
