@@ -32,6 +32,7 @@ namespace CALRITRA.Compagnons.Partagees.Tests
 			if (cas == "autre code") code = 'B';
 			if (cas == "pas hexadécimal") numero = "XY" + numero.Substring(2);
 			if (cas == "longueur impaire") numero = numero.Substring(1);
+			// A serial read just before leaves its type and client, which the refusal must reset.
 			NumeroSerie.DecrypterNumeroSerie(NumeroSerie.GenererNumeroSerie(NSTypeLicence.UtilisateurFinal, 'A', 9), 'A');
 
 			Assert.False(NumeroSerie.DecrypterNumeroSerie(numero, code));
