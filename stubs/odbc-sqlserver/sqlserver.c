@@ -30,9 +30,9 @@ SQLRETURN SQL_API SQLAllocHandle(SQLSMALLINT type, SQLHANDLE entree, SQLHANDLE *
     return *sortie ? SQL_SUCCESS : SQL_ERROR;
 }
 
-SQLRETURN SQL_API SQLFreeHandle(SQLSMALLINT type, SQLHANDLE poignee)
+SQLRETURN SQL_API SQLFreeHandle(SQLSMALLINT type, SQLHANDLE objet)
 {
-    free(poignee);
+    free(objet);
     return SQL_SUCCESS;
 }
 
