@@ -73,14 +73,14 @@ namespace CALRITRA.Compagnons.Partagees
 				fluxCrypteur.Write(donnees, 0, donnees.Length);
 				fluxCrypteur.FlushFinalBlock();
 
-				// On supprime les sous-noeuds.
-				noeud.RemoveAll();
-
 				if (flux.Length > 65535)
 				{
 					throw new Exception("Les données cryptées dépassent " +
 						"la taille limite de 65535 octets.");
 				}
+
+				// On supprime les sous-noeuds.
+				noeud.RemoveAll();
 
 				// Injection des octets cryptés en base 64, chaque ligne contient
 				// au maximum 80 caractères. Ceci est fait pour la lisibilité dans le

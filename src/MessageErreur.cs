@@ -14,7 +14,10 @@ namespace CALRITRA.Compagnons.Partagees
 		/// <param name="exception">Exception d&eacute;clench&eacute;e.</param>
 		public static void Afficher(Exception exception)
 		{
-			new BDException(exception).ShowDialog();
+			using (BDException fenetre = new BDException(exception))
+			{
+				fenetre.ShowDialog();
+			}
 		}
 	}
 }

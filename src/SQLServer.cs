@@ -76,7 +76,7 @@ namespace CALRITRA.Compagnons.Partagees
 					SQLServer.SQLFreeHandle(SQLServer.SQL_HANDLE_ENV,
 						gestionnaireEnvironnement);
 				}
-				Regex regex = new Regex(".*SERVER:.+\\{(.+)\\}.+",
+				Regex regex = new Regex(".*SERVER:.+?\\{(.+?)\\}.+",
 					RegexOptions.None);
 				if (regex.IsMatch(serveurs.ToString()))
 				{
@@ -105,8 +105,9 @@ namespace CALRITRA.Compagnons.Partagees
 			IntPtr gestionnaireEnvironnement = IntPtr.Zero;
 			IntPtr gestionnaireServeur = IntPtr.Zero;
 			string chaineConnection = "DRIVER=SQL Server;" +
-				"SERVER=" + serveur + ";" + "UID=" + utilisateur + ";" +
-				"PWD=" + motPasse + ";";
+				"SERVER={" + (serveur ?? "").Replace("}", "}}") + "};" +
+				"UID={" + (utilisateur ?? "").Replace("}", "}}") + "};" +
+				"PWD={" + (motPasse ?? "").Replace("}", "}}") + "};";
 			StringBuilder bases = new StringBuilder(0);
 			short tailleRequiseBase = 0;
 			try
@@ -166,7 +167,7 @@ namespace CALRITRA.Compagnons.Partagees
 				SQLServer.SQLFreeHandle(SQLServer.SQL_HANDLE_ENV,
 					gestionnaireEnvironnement);
 			}
-			Regex regex = new Regex(".*DATABASE:.+\\{(.+)\\}.+",
+			Regex regex = new Regex(".*DATABASE:.+?\\{(.+?)\\}.+",
 				RegexOptions.None);
 			if (regex.IsMatch(bases.ToString()))
 			{

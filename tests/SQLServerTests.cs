@@ -17,6 +17,7 @@ namespace CALRITRA.Compagnons.Partagees.Tests
 		[Fact]
 		public void LesBasesSontCellesQueVoitLeCompte()
 		{
+			// The driver follows the databases with the server's languages, in braces too.
 			Assert.Equal(new[] { "compagnons", "information_schema" },
 				new SQLServer().Bases("localhost", "compagnon", "compagnon"));
 		}

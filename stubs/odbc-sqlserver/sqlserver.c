@@ -3,8 +3,9 @@
  * not to be had on this machine. Registered with unixODBC under the name "SQL Server" by
  * stubs/setup-sql, it answers SQLBrowseConnect as the library's SQLServer class reads it: the
  * server names from the "Servers" setting of its own section in odbcinst.ini, then the databases
- * that a login sees on the MariaDB server of that name. It exports only what unixODBC calls for
- * that class.
+ * that a login sees on the MariaDB server of that name, followed by that server's language, as
+ * the real driver follows them with the server's languages. It exports only what unixODBC calls
+ * for that class.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -50,45 +51,64 @@ SQLRETURN SQL_API SQLDisconnect(SQLHDBC connexion)
     return SQL_SUCCESS;
 }
 
-/* Copies the value of the key cle from "KEY=value;KEY={value};..." into valeur, or "". */
+/* Copies the value of the key cle from "KEY=value;KEY={value};..." into valeur, or "". A value
+ * between braces may hold ';', and "}}" in it stands for '}'. */
 static void lire_cle(const char *chaine, const char *cle, char *valeur, size_t taille)
 {
     size_t n = strlen(cle), l;
     const char *p = chaine;
-    *valeur = '\0';
-    while (p) {
-        if (strncasecmp(p, cle, n) == 0 && p[n] == '=') {
-            p += n + 1;
-            l = *p == '{' ? strcspn(++p, "}") : strcspn(p, ";");
-            if (l >= taille)
-                l = taille - 1;
-            memcpy(valeur, p, l);
-            valeur[l] = '\0';
-            return;
+    while (*p) {
+        int trouve = strncasecmp(p, cle, n) == 0 && p[n] == '=';
+        p += strcspn(p, "=;");
+        if (*p == '=')
+            p++;
+        l = 0;
+        if (*p == '{') {
+            for (p++; *p && (*p != '}' || p[1] == '}'); p++) {
+                if (*p == '}')
+                    p++;
+                if (l < taille - 1)
+                    valeur[l++] = *p;
+            }
+            if (*p)
+                p++;
         }
-        p = strchr(p, ';');
-        if (p)
+        for (; *p && *p != ';'; p++)
+            if (l < taille - 1)
+                valeur[l++] = *p;
+        valeur[l] = '\0';
+        if (trouve)
+            return;
+        if (*p)
             p++;
     }
+    *valeur = '\0';
 }
 
-/* Joins the names of the databases that the login sees with ',' into noms; 0 on failure. */
-static int lister_bases(const char *serveur, const char *utilisateur, const char *motPasse,
-    char *noms, size_t taille)
+/* Joins the first column of what requete gives with ',' into noms; 0 on failure. */
+static int lister(MYSQL *mysql, const char *requete, char *noms, size_t taille)
 {
-    MYSQL *mysql = mysql_init(NULL);
-    MYSQL_RES *resultat = NULL;
-    int ok = mysql && mysql_real_connect(mysql, serveur, utilisateur, motPasse, NULL, 0, NULL, 0)
-        && mysql_query(mysql, "SHOW DATABASES") == 0
-        && (resultat = mysql_store_result(mysql)) != NULL;
+    MYSQL_RES *resultat = mysql_query(mysql, requete) == 0 ? mysql_store_result(mysql) : NULL;
     *noms = '\0';
-    for (MYSQL_ROW ligne; ok && (ligne = mysql_fetch_row(resultat)) != NULL; ) {
+    for (MYSQL_ROW ligne; resultat && (ligne = mysql_fetch_row(resultat)) != NULL; ) {
         if (*noms)
             strncat(noms, ",", taille - strlen(noms) - 1);
         strncat(noms, ligne[0], taille - strlen(noms) - 1);
     }
     if (resultat)
         mysql_free_result(resultat);
+    return resultat != NULL;
+}
+
+/* Logs in to the MariaDB server and lists the databases that the login sees and the server's
+ * language; 0 on failure. */
+static int lister_bases(const char *serveur, const char *utilisateur, const char *motPasse,
+    char *noms, char *langues, size_t taille)
+{
+    MYSQL *mysql = mysql_init(NULL);
+    int ok = mysql && mysql_real_connect(mysql, serveur, utilisateur, motPasse, NULL, 0, NULL, 0)
+        && lister(mysql, "SHOW DATABASES", noms, taille)
+        && lister(mysql, "SELECT @@lc_messages", langues, taille);
     if (mysql)
         mysql_close(mysql);
     return ok;
@@ -97,7 +117,8 @@ static int lister_bases(const char *serveur, const char *utilisateur, const char
 SQLRETURN SQL_API SQLBrowseConnect(SQLHDBC connexion, SQLCHAR *entree, SQLSMALLINT longueurEntree,
     SQLCHAR *sortie, SQLSMALLINT tailleSortie, SQLSMALLINT *longueurSortie)
 {
-    char chaine[2048], serveur[256], utilisateur[256], motPasse[256], noms[2048], reponse[4096];
+    char chaine[2048], serveur[256], utilisateur[256], motPasse[256], noms[2048], langues[2048],
+        reponse[8192];
     size_t l = longueurEntree == SQL_NTS ? strlen((char *)entree) : (size_t)longueurEntree;
     if (l >= sizeof(chaine))
         l = sizeof(chaine) - 1;
@@ -123,10 +144,10 @@ SQLRETURN SQL_API SQLBrowseConnect(SQLHDBC connexion, SQLCHAR *entree, SQLSMALLI
             compte = os->pw_name;
             secret = NULL;
         }
-        if (!lister_bases(serveur, compte, secret, noms, sizeof(noms)))
+        if (!lister_bases(serveur, compte, secret, noms, langues, sizeof(noms)))
             return SQL_ERROR;
         snprintf(reponse, sizeof(reponse), "DATABASE:Database={%s};"
-            "*APP:AppName=?;*WSID:WorkStation ID=?;", noms);
+            "*LANGUAGE:Language={%s};*APP:AppName=?;*WSID:WorkStation ID=?;", noms, langues);
     }
 
     /* The whole length is always given back, so a first call with no buffer learns it. */
