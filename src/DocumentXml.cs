@@ -39,7 +39,7 @@ namespace CALRITRA.Compagnons.Partagees
 			// Cryptage du document xml avec le fournisseur de services
 			// cryptographiques.
 			RijndaelManaged cryptographie = null;
-			ICryptoTransform cryptageau = null;
+			ICryptoTransform cryptage = null;
 			MemoryStream flux = null;
 			CryptoStream fluxCrypteur = null;
 			try
@@ -62,11 +62,11 @@ namespace CALRITRA.Compagnons.Partagees
 
 				// Création d'un cryptograhte à partir du fournisseur
 				// de services cryptographiques.
-				cryptageau = cryptographie.CreateEncryptor(cle,
+				cryptage = cryptographie.CreateEncryptor(cle,
 					vecteurInitialisation);
 
 				flux = new MemoryStream();
-				fluxCrypteur = new CryptoStream(flux, cryptageau,
+				fluxCrypteur = new CryptoStream(flux, cryptage,
 					CryptoStreamMode.Write);
 
 				// Cryptage du document Xml (flux d'octets) avec le cryptographe.
@@ -101,9 +101,9 @@ namespace CALRITRA.Compagnons.Partagees
 				{
 					cryptographie.Clear();
 				}
-				if (cryptageau != null)
+				if (cryptage != null)
 				{
-					cryptageau.Dispose();
+					cryptage.Dispose();
 				}
 				try
 				{
