@@ -55,7 +55,7 @@ namespace CALRITRA.Compagnons.Partagees
 					{
 						throw new Exception("Impossible de contacter les serveurs SQL.");
 					}
-					serveurs = new StringBuilder((int)tailleRequiseServeur);
+					serveurs = new StringBuilder(tailleRequiseServeur);
 					if (SQLServer.SQLBrowseConnect(gestionnaireServeur,
 						chaineConnection, (short)chaineConnection.Length, serveurs,
 						tailleRequiseServeur, out tailleRequiseServeur) !=
@@ -146,7 +146,7 @@ namespace CALRITRA.Compagnons.Partagees
 				{
 					throw new Exception("Impossible de contacter les serveurs SQL.");
 				}
-				bases = new StringBuilder((int)tailleRequiseBase);
+				bases = new StringBuilder(tailleRequiseBase);
 				if (SQLServer.SQLBrowseConnect(gestionnaireServeur,
 					chaineConnection, (short)chaineConnection.Length, bases,
 					tailleRequiseBase, out tailleRequiseBase) !=
